@@ -2893,7 +2893,10 @@ namespace SysMonClientApp
                     displayMyIntermec();
                 }
 
-                requestDiscovery();
+                if (commandLineDiscover)
+                {
+                    requestDiscovery();
+                }
             }
         }
         #endregion

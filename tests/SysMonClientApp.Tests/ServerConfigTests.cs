@@ -32,7 +32,7 @@ namespace SysMonClientApp.Tests
                 form.OnEmailServerChange("mail.example.com");
                 form.OnNotificationArchiveDataChange(1, 3, 250, new DateTime(2003, 10, 22, 2, 30, 0));
                 Assert.True(TestSupport.pumpUntil(() => dialog.PollFrequency == 10 && dialog.SmtpMailServer == "mail.example.com"
-                    && dialog.EmailArchiveBasis == FormServerConfig.LogArchiveBasis.Weekly));
+                    && dialog.EmailArchiveBasis == FormServerConfig.LogArchiveBasis.Weekly), "pushes not shown");
                 Assert.Equal(3, dialog.EmailArchiveDayOfWeek);
                 Assert.Equal(250, dialog.EmailMaxArchiveSize);
 
@@ -40,7 +40,7 @@ namespace SysMonClientApp.Tests
                 TestSupport.get<ComboBox>(dialog, "comboBoxEventsArchiveBasis").SelectedItem = FormServerConfig.LogArchiveBasis.Monthly;
                 TestSupport.get<NumericUpDown>(dialog, "numericUpDownEventsArchiveDayOfMonth").Value = 15;
                 TestSupport.get<Button>(dialog, "buttonApply").PerformClick();
-                Assert.True(TestSupport.pumpUntil(() => TestSupport.get<int>(form, "eventsLogArchiveDayOfMonth") == 15));
+                Assert.True(TestSupport.pumpUntil(() => TestSupport.get<int>(form, "eventsLogArchiveDayOfMonth") == 15), "archiving not applied");
 
                 dialog.Close();
                 TestSupport.click(form, "menuItemServer");

@@ -36,7 +36,6 @@ namespace SysMonClientApp.Tests
         /// </summary>
         public static void install()
         {
-            ThreadPool.SetMinThreads(200, 200);
             Directory.CreateDirectory(ConsoleDir);
             InstallerStandIn.install(Path.Combine(RepoRoot, "src"), ConsoleDir);
             Registry.LocalMachine.DeleteSubKeyTree(APPS_PATH, false);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -222,8 +223,7 @@ namespace SysMonClientApp.Tests
                 ToolStripMenuItem toolsMenu = (ToolStripMenuItem)menu.Items[menu.Items.IndexOf(
                     TestSupport.get<ToolStripItem>(form, "toolStripSeparatorAfterRegApps")) - 1];
                 Assert.Equal("tools", toolsMenu.Text);
-                Assert.Equal(1, toolsMenu.DropDownItems.Count);
-                ToolStripItem touchItem = toolsMenu.DropDownItems[0];
+                ToolStripItem touchItem = Assert.Single(toolsMenu.DropDownItems.Cast<ToolStripItem>());
                 Assert.Equal("touch", touchItem.Text);
                 ToolStripMenuItem configure = TestSupport.get<ToolStripMenuItem>(form, "menuItemConfigGroup");
                 Assert.Equal("Edit Settings", configure.DropDownItems[configure.DropDownItems.Count - 1].Text);
