@@ -1,14 +1,11 @@
 using System;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
 
 namespace SysMonClientDialogs
 {
     /// <summary>
     /// The monitoring log window: shows the server's monitoring log and asks for manual archiving.
     /// </summary>
-    public class FormEventLog : System.Windows.Forms.Form
+    public class FormEventLog : FormLogTable
     {
         #region Delegates
         /// <summary>
@@ -24,108 +21,13 @@ namespace SysMonClientDialogs
         public event EventsLogArchiveRequestHandler OnEventsLogManualArchiveRequest;
         #endregion
 
-        #region Designer members
-        private System.ComponentModel.IContainer components = null;
-        private System.Windows.Forms.DataGridView dataGridViewEventLog;
-        private System.Windows.Forms.Button buttonArchive;
-        private System.Windows.Forms.Button buttonClose;
-        #endregion
-
         #region Constructors
-        /// <summary>
-        /// Creates the monitoring log window with an empty table.
-        /// </summary>
         public FormEventLog()
         {
-            //
-            // Required for Windows Form Designer support
-            //
-            InitializeComponent();
-
-            LogTableGrid.prepareGrid(dataGridViewEventLog);
+            this.Name = "FormEventLog";
+            this.Text = "SmartSystems Monitoring Log";
         }
         #endregion
-
-        #region Dispose
-        /// <summary>
-        /// Clean up any resources being used.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-        #endregion Dispose
-
-        #region Windows Form Designer generated code
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            this.dataGridViewEventLog = new System.Windows.Forms.DataGridView();
-            this.buttonArchive = new System.Windows.Forms.Button();
-            this.buttonClose = new System.Windows.Forms.Button();
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewEventLog)).BeginInit();
-            this.SuspendLayout();
-            // 
-            // dataGridViewEventLog
-            // 
-            this.dataGridViewEventLog.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top
-                | System.Windows.Forms.AnchorStyles.Bottom)
-                | System.Windows.Forms.AnchorStyles.Left)
-                | System.Windows.Forms.AnchorStyles.Right)));
-            this.dataGridViewEventLog.Location = new System.Drawing.Point(12, 12);
-            this.dataGridViewEventLog.Name = "dataGridViewEventLog";
-            this.dataGridViewEventLog.Size = new System.Drawing.Size(560, 308);
-            this.dataGridViewEventLog.TabIndex = 0;
-            // 
-            // buttonArchive
-            // 
-            this.buttonArchive.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom
-                | System.Windows.Forms.AnchorStyles.Right)));
-            this.buttonArchive.Location = new System.Drawing.Point(416, 328);
-            this.buttonArchive.Name = "buttonArchive";
-            this.buttonArchive.Size = new System.Drawing.Size(75, 23);
-            this.buttonArchive.TabIndex = 1;
-            this.buttonArchive.Text = "Archive";
-            this.buttonArchive.UseVisualStyleBackColor = true;
-            this.buttonArchive.Click += new System.EventHandler(this.buttonArchive_Click);
-            // 
-            // buttonClose
-            // 
-            this.buttonClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom
-                | System.Windows.Forms.AnchorStyles.Right)));
-            this.buttonClose.Location = new System.Drawing.Point(497, 328);
-            this.buttonClose.Name = "buttonClose";
-            this.buttonClose.Size = new System.Drawing.Size(75, 23);
-            this.buttonClose.TabIndex = 2;
-            this.buttonClose.Text = "Close";
-            this.buttonClose.UseVisualStyleBackColor = true;
-            this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
-            // 
-            // FormEventLog
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.buttonClose;
-            this.ClientSize = new System.Drawing.Size(584, 362);
-            this.Controls.Add(this.buttonClose);
-            this.Controls.Add(this.buttonArchive);
-            this.Controls.Add(this.dataGridViewEventLog);
-            this.MinimumSize = new System.Drawing.Size(300, 200);
-            this.Name = "FormEventLog";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "SmartSystems Monitoring Log";
-            ((System.ComponentModel.ISupportInitialize)(this.dataGridViewEventLog)).EndInit();
-            this.ResumeLayout(false);
-
-        }
-        #endregion Windows Form Designer generated code
 
         #region Public methods
         /// <summary>
@@ -134,12 +36,12 @@ namespace SysMonClientDialogs
         /// <param name="xml">the monitoring log as sent by the server</param>
         public void populateEventLogTableFromXml(string xml)
         {
-            LogTableGrid.showXml(dataGridViewEventLog, xml);
+            showLogXml(xml);
         }
         #endregion
 
-        #region Event handlers
-        private void buttonArchive_Click(object sender, System.EventArgs e)
+        #region Protected methods
+        protected override void requestArchive()
         {
             // only raise the request when someone listens
             if (OnEventsLogManualArchiveRequest != null)
@@ -147,51 +49,6 @@ namespace SysMonClientDialogs
                 OnEventsLogManualArchiveRequest(this, EventArgs.Empty);
             }
         }
-
-        private void buttonClose_Click(object sender, System.EventArgs e)
-        {
-            this.Close();
-        }
         #endregion
-    }
-
-    /// <summary>
-    /// The grid behaviour shared by the monitoring and notification log windows.
-    /// </summary>
-    internal static class LogTableGrid
-    {
-        /// <summary>
-        /// Makes the grid a read-only table whose columns fill its width.
-        /// </summary>
-        internal static void prepareGrid(DataGridView grid)
-        {
-            grid.ReadOnly = true;
-            grid.AllowUserToAddRows = false;
-            grid.AllowUserToDeleteRows = false;
-            grid.AllowUserToResizeRows = false;
-            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-            grid.BackgroundColor = SystemColors.Window;
-            grid.RowHeadersVisible = false;
-            grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            grid.DataSource = new DataTable();
-        }
-
-        /// <summary>
-        /// Shows the first table of the log XML in the grid; XML that cannot be read gives an
-        /// empty grid.
-        /// </summary>
-        internal static void showXml(DataGridView grid, string xml)
-        {
-            DataTable table;
-            try
-            {
-                table = DataTableXml.readFirstTable(xml);
-            }
-            catch (System.Exception)
-            {
-                table = new DataTable();
-            }
-            grid.DataSource = table;
-        }
     }
 }

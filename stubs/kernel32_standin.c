@@ -18,10 +18,10 @@
 
 void *CreateEvent(void *attributes, int manualReset, int initialState, const char *name)
 {
+    void *handle = calloc(1, 256);
     (void)attributes;
     (void)manualReset;
     (void)initialState;
-    errno = 0;
     if (name != NULL)
     {
         char path[512];
@@ -34,14 +34,15 @@ void *CreateEvent(void *attributes, int manualReset, int initialState, const cha
             path[length++] = (name[i] == '/' || name[i] == '\\') ? '_' : name[i];
         }
         path[length] = '\0';
+        /* the descriptor stays open, holding the lock, for the rest of the process */
         fd = open(path, O_RDWR | O_CREAT | O_CLOEXEC, 0600);
         if (fd >= 0 && flock(fd, LOCK_EX | LOCK_NB) != 0)
         {
             close(fd);
             errno = ERROR_ALREADY_EXISTS;
-            return calloc(1, 256);
+            return handle;
         }
     }
     errno = 0;
-    return calloc(1, 256);
+    return handle;
 }

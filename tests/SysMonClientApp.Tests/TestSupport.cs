@@ -113,19 +113,17 @@ namespace SysMonClientApp.Tests
             return (true);
         }
 
+        /// <summary>
+        /// Reads a field of the object or of the class it derives from.
+        /// </summary>
         public static T get<T>(object target, string name)
         {
-            return ((T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target));
-        }
-
-        public static void set(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        public static object call(object target, string name, params object[] args)
-        {
-            return (target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args));
+            Type type = target.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            {
+                type = type.BaseType;
+            }
+            return ((T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target));
         }
 
         public static void click(object target, string menuItemName)

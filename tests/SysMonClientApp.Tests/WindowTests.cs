@@ -86,7 +86,7 @@ namespace SysMonClientApp.Tests
                 TestSupport.click(form, "menuItemEventLog");
                 FormEventLog window = null;
                 Assert.True(TestSupport.pumpUntil(() => (window = TestSupport.get<FormEventLog>(form, "formLogEvents")) != null && window.Visible));
-                DataGridView grid = TestSupport.get<DataGridView>(window, "dataGridViewEventLog");
+                DataGridView grid = TestSupport.get<DataGridView>(window, "dataGridViewLog");
                 Assert.Equal(2, grid.Rows.Count);
 
                 form.OnMonitorLogEntriesChange("<MonitorLog/>");
@@ -115,7 +115,7 @@ namespace SysMonClientApp.Tests
                 TestSupport.click(form, "menuItemEmailLog");
                 FormEmailLog window = TestSupport.get<FormEmailLog>(form, "formLogEmails");
                 Assert.True(window.Visible);
-                Assert.Equal(2, TestSupport.get<DataGridView>(window, "dataGridViewEmailLog").Rows.Count);
+                Assert.Equal(2, TestSupport.get<DataGridView>(window, "dataGridViewLog").Rows.Count);
 
                 bool archived = false;
                 window.OnEmailManualArchiveRequest += delegate { archived = true; };
@@ -140,7 +140,7 @@ namespace SysMonClientApp.Tests
             try
             {
                 window.populateEventLogTableFromXml(xml);
-                DataTable table = (DataTable)TestSupport.get<DataGridView>(window, "dataGridViewEventLog").DataSource;
+                DataTable table = (DataTable)TestSupport.get<DataGridView>(window, "dataGridViewLog").DataSource;
                 Assert.Equal(rows, table.Rows.Count);
                 Assert.Equal(columns, table.Columns.Count);
             }
