@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.ServiceProcess;
 using System.Threading;
@@ -69,7 +70,7 @@ namespace SysMonClientApp.Tests
 
         public static void close(FormClientApp form)
         {
-            foreach (Form open in new List<Form>(Application.OpenForms.Cast()))
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (open != form)
                 {
@@ -78,14 +79,6 @@ namespace SysMonClientApp.Tests
             }
             form.Close();
             form.Dispose();
-        }
-
-        private static IEnumerable<Form> Cast(this FormCollection forms)
-        {
-            foreach (Form f in forms)
-            {
-                yield return (f);
-            }
         }
 
         public static void pump(int milliseconds)
