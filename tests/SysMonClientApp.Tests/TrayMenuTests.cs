@@ -238,6 +238,27 @@ namespace SysMonClientApp.Tests
         }
 
         [Fact]
+        public void exploreWithNoServerStartsExplorerAndKeepsTheIcon()
+        {
+            TestSupport.install();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(TestSupport.RepoRoot, "stubs") + ":" + path);
+            FormClientApp form = TestSupport.start();
+            try
+            {
+                TestSupport.click(form, "menuItemExplore");
+                TestSupport.pump(200);
+                Assert.False(form.IsDisposed);
+                Assert.True(TestSupport.get<NotifyIcon>(form, "notifyIconClient").Visible);
+            }
+            finally
+            {
+                TestSupport.close(form);
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
         public void closeTrayIconEndsTheProgramAndRemovesTheIcon()
         {
             TestSupport.install();
