@@ -247,7 +247,6 @@ namespace SysMonClientApp.Tests
             try
             {
                 TestSupport.click(form, "menuItemExplore");
-                TestSupport.pump(200);
                 Assert.False(form.IsDisposed);
                 Assert.True(TestSupport.get<NotifyIcon>(form, "notifyIconClient").Visible);
             }
