@@ -1100,18 +1100,28 @@ namespace SysMonClientApp
 
         #region Notify icon blue light display
         /// <summary>
-        /// Only two states are shown: disconnected when the main service is not running, otherwise
-        /// on. statusBlueLight is stored but not used here.
+        /// Disconnected when the main service is not running, otherwise the icon for
+        /// statusBlueLight. timerBlink runs only while the light is blinking.
         /// </summary>
         private void updateNotificationIconBlueLightDisplay()
         {
+            timerBlink.Stop();
             if(iqueueDisconnected)
             {
                 notifyIconClient.Icon = iconDisconnected;
             }
-            else
+            else if (statusBlueLight == FormClientApp.BLUE_LIGHT_BLINKING)
+            {
+                notifyIconClient.Icon = iconBlinkState;
+                timerBlink.Start();
+            }
+            else if (statusBlueLight == FormClientApp.BLUE_LIGHT_ON)
             {
                 notifyIconClient.Icon = iconOn;
+            }
+            else
+            {
+                notifyIconClient.Icon = iconOffBlink;
             }
         }
 
@@ -1628,14 +1638,11 @@ namespace SysMonClientApp
             // search the client config key from the registry
             try
             {
-                // Written under the current user, while readServerAddressFromRegistry reads the
-                // same key from the local machine. A saved address is therefore not read back in
-                // client-only mode.
-                RegistryKey key = Registry.CurrentUser.OpenSubKey( REGISTRY_CLIENT_CONFIG_KEY, true );
+                RegistryKey key = Registry.LocalMachine.OpenSubKey( REGISTRY_CLIENT_CONFIG_KEY, true );
                 if (key == null)
                 {
-                    Registry.CurrentUser.CreateSubKey( REGISTRY_CLIENT_CONFIG_KEY );
-                    key = Registry.CurrentUser.OpenSubKey( REGISTRY_CLIENT_CONFIG_KEY, true );
+                    Registry.LocalMachine.CreateSubKey( REGISTRY_CLIENT_CONFIG_KEY );
+                    key = Registry.LocalMachine.OpenSubKey( REGISTRY_CLIENT_CONFIG_KEY, true );
                 }
 
                 // search the registry for the server address
@@ -2473,8 +2480,7 @@ namespace SysMonClientApp
 
         #region Pulling Blue Light Status
         /// <summary>
-        /// Skipped while not connected. The stored status does not change the icon, which only
-        /// reflects the disconnected flag.
+        /// Skipped while not connected. The stored status picks the icon shown.
         /// </summary>
         private void pullBlueLightStatusFromServer()
         {

@@ -1,6 +1,8 @@
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using SysMonClientApp;
+using SysMonClientDialogs;
 using SysMonStubs;
 using System.ServiceProcess;
 using Xunit;
@@ -17,9 +19,62 @@ namespace SysMonClientApp.Tests
             try
             {
                 NotifyIcon icon = TestSupport.get<NotifyIcon>(form, "notifyIconClient");
-                Assert.Same(TestSupport.get<Icon>(form, "iconOn"), icon.Icon);
+                Assert.Same(TestSupport.get<Icon>(form, "iconOffBlink"), icon.Icon);
                 Assert.True(TestSupport.pumpUntil(() => icon.Text == "SmartSystems Console\nNot Connected"));
                 Assert.Equal("Switch to Manual Startup", TestSupport.get<ToolStripMenuItem>(form, "toggleStartupToolStripMenuItem").Text);
+            }
+            finally
+            {
+                TestSupport.close(form);
+            }
+        }
+
+        [Fact]
+        public void blueLightChangesFromTheServerPickTheIconAndOnlyBlinkingRunsTheTimer()
+        {
+            TestSupport.install();
+            FormClientApp form = TestSupport.start();
+            try
+            {
+                NotifyIcon icon = TestSupport.get<NotifyIcon>(form, "notifyIconClient");
+                Timer timerBlink = TestSupport.get<Timer>(form, "timerBlink");
+                form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_BLINKING);
+                Assert.True(TestSupport.pumpUntil(() => timerBlink.Enabled));
+                Assert.Same(TestSupport.get<Icon>(form, "iconBlinkState"), icon.Icon);
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOffBlink")), "no tick");
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOn")), "no second tick");
+
+                form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_ON);
+                Assert.True(TestSupport.pumpUntil(() => !timerBlink.Enabled));
+                Assert.Same(TestSupport.get<Icon>(form, "iconOn"), icon.Icon);
+
+                form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_OFF);
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOffBlink")));
+            }
+            finally
+            {
+                TestSupport.close(form);
+            }
+        }
+
+        [Fact]
+        public void clientOnlyStartTriesTheServerTheLastConnectionSaved()
+        {
+            TestSupport.install();
+            // as connectToServer does once the server answers
+            FormClientApp connected = new FormClientApp();
+            typeof(FormClientApp).GetField("myServer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(connected, "saved-server");
+            typeof(FormClientApp).GetMethod("updateRegistryServerAddress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(connected, null);
+            connected.Dispose();
+
+            // as Main hands on /clientonly
+            FormClientApp form = new FormClientApp();
+            typeof(FormClientApp).GetField("clientOnlyMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+            form.Show();
+            try
+            {
+                Assert.True(TestSupport.pumpUntil(() => TestSupport.get<FormServerConfig>(form, "formServerConfig") != null
+                    && TestSupport.get<Label>(TestSupport.get<FormServerConfig>(form, "formServerConfig"), "labelConnectionStatus").Text.StartsWith("Could not connect to saved-server")));
             }
             finally
             {

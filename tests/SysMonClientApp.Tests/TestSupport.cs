@@ -40,6 +40,7 @@ namespace SysMonClientApp.Tests
             Directory.CreateDirectory(ConsoleDir);
             InstallerStandIn.install(Path.Combine(RepoRoot, "src"), ConsoleDir);
             Registry.LocalMachine.DeleteSubKeyTree(APPS_PATH, false);
+            Registry.LocalMachine.DeleteSubKeyTree(CLIENT_KEY, false);
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SERVER_KEY, true))
             {
                 key.DeleteValue("EnableCiscoDiscovery", false);

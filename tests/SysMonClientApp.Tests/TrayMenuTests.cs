@@ -50,7 +50,7 @@ namespace SysMonClientApp.Tests
                 Assert.Equal(ServiceControllerStatus.Running, status(InstallerStandIn.MAIN_SERVICE));
                 Assert.Equal(ServiceControllerStatus.Running, status(InstallerStandIn.DEPENDENT_SERVICE));
                 Assert.Equal("SmartSystems Services Started: The SmartSystems services were started successfully.", balloons[balloons.Count - 1]);
-                Assert.Same(TestSupport.get<Icon>(form, "iconOn"), icon.Icon);
+                Assert.Same(TestSupport.get<Icon>(form, "iconOffBlink"), icon.Icon);
             }
             finally
             {
