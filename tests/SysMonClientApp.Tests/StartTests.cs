@@ -38,18 +38,20 @@ namespace SysMonClientApp.Tests
             {
                 NotifyIcon icon = TestSupport.get<NotifyIcon>(form, "notifyIconClient");
                 Timer timerBlink = TestSupport.get<Timer>(form, "timerBlink");
+                Icon iconOn = TestSupport.get<Icon>(form, "iconOn");
+                Icon iconOffBlink = TestSupport.get<Icon>(form, "iconOffBlink");
                 form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_BLINKING);
                 Assert.True(TestSupport.pumpUntil(() => timerBlink.Enabled));
                 Assert.Same(TestSupport.get<Icon>(form, "iconBlinkState"), icon.Icon);
-                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOffBlink")), "no tick");
-                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOn")), "no second tick");
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == iconOffBlink), "no tick");
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == iconOn), "no second tick");
 
                 form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_ON);
                 Assert.True(TestSupport.pumpUntil(() => !timerBlink.Enabled));
-                Assert.Same(TestSupport.get<Icon>(form, "iconOn"), icon.Icon);
+                Assert.Same(iconOn, icon.Icon);
 
                 form.OnBlueLightChange(FormClientApp.BLUE_LIGHT_OFF);
-                Assert.True(TestSupport.pumpUntil(() => icon.Icon == TestSupport.get<Icon>(form, "iconOffBlink")));
+                Assert.True(TestSupport.pumpUntil(() => icon.Icon == iconOffBlink));
             }
             finally
             {
