@@ -1731,7 +1731,7 @@ namespace SysMonClientApp
         #region Server Data Pulling
         /// <summary>
         /// Runs after every pull, including pulls after a reconnect. The command-line discover and
-        /// show requests are therefore repeated on each successful connection.
+        /// show requests are carried out only after the first pull.
         /// </summary>
         private void callbackDonePullingServerData(IAsyncResult iar)
         {
@@ -1740,9 +1740,12 @@ namespace SysMonClientApp
             getFormServerConfig().specifyTabsEnabledState(true);
             getFormServerConfig().initializeChangedConfigurationFlagsToFalse();
 
-            firstServerPull = false;
+            if (firstServerPull)
+            {
+                firstServerPull = false;
         
-            carryOutDiscoverAndShowRequests();
+                carryOutDiscoverAndShowRequests();
+            }
         }
 
         /// <summary>

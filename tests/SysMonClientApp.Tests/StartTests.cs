@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using SysMonClientApp;
@@ -81,6 +82,41 @@ namespace SysMonClientApp.Tests
             finally
             {
                 TestSupport.close(form);
+            }
+        }
+
+        [Fact]
+        public void showSwitchStartsTheConsoleAfterTheFirstPullOnly()
+        {
+            TestSupport.install();
+            string marker = Path.Combine(TestSupport.ConsoleDir, "console-starts");
+            File.Delete(marker);
+            string console = Path.Combine(TestSupport.ConsoleDir, "SmartSystemsConsoleGui.exe");
+            File.WriteAllText(console, "#!/bin/sh\necho started >> " + marker + "\n");
+            TestSupport.chmodExecutable(console);
+            // as the services signal that they are up
+            using (System.Threading.EventWaitHandle servicesUp = new System.Threading.EventWaitHandle(true, System.Threading.EventResetMode.ManualReset, @"Global\IntermecIconInformationEvent"))
+            {
+                // as Main hands on /s
+                FormClientApp form = new FormClientApp();
+                typeof(FormClientApp).GetField("commandLineShow", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+                form.Show();
+                try
+                {
+                    Assert.True(TestSupport.pumpUntil(() => TestSupport.get<bool>(form, "bAllowExploring")));
+                    // as connectToServer does after each successful connection
+                    typeof(FormClientApp).GetField("myServer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, "server");
+                    MethodInfo pulled = typeof(FormClientApp).GetMethod("callbackDonePullingServerData", BindingFlags.Instance | BindingFlags.NonPublic);
+                    pulled.Invoke(form, new object[] { null });
+                    Assert.True(TestSupport.pumpUntil(() => File.Exists(marker)));
+                    pulled.Invoke(form, new object[] { null });
+                    TestSupport.pump(1000);
+                    Assert.Single(File.ReadAllLines(marker));
+                }
+                finally
+                {
+                    TestSupport.close(form);
+                }
             }
         }
 
