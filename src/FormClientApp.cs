@@ -978,8 +978,7 @@ namespace SysMonClientApp
             // access point discovery.
             try
             {
-                // A missing server key throws here. Only the auto-configuration item is hidden in
-                // that case, while the discovery item keeps its default state.
+                // A missing server key throws here, which hides the discovery item.
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(REGISTRY_SERVER_KEY))
                 {
                     if (key.GetValue(REGISTRY_VALUE_CISCO_DISCOVERY) != null)
@@ -995,7 +994,7 @@ namespace SysMonClientApp
             catch (Exception)
             {
                 // Hide the menu options for enabling/disabling Cisco AP configurations.
-                enableCiscoAutoConfigurationToolStripMenuItem.Visible = false;
+                enableCiscoDiscoveryToolStripMenuItem.Visible = false;
             }
 
             // See if the registry has the flag setup to allow automatic Cisco
@@ -1731,10 +1730,17 @@ namespace SysMonClientApp
         #region Server Data Pulling
         /// <summary>
         /// Runs after every pull, including pulls after a reconnect. The command-line discover and
-        /// show requests are carried out only after the first pull.
+        /// show requests are carried out only after the first pull. The pull calls back on a pool
+        /// thread, so the callback is passed on to the UI thread first.
         /// </summary>
         private void callbackDonePullingServerData(IAsyncResult iar)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new AsyncCallback(callbackDonePullingServerData), iar);
+                return;
+            }
+
             // now that the server data has been pulled, the groupboxes
             // can be enabled and the changed configuration flags can be set to false
             getFormServerConfig().specifyTabsEnabledState(true);
@@ -1975,7 +1981,7 @@ namespace SysMonClientApp
                 );
 
                 // add the registry exec string to the app text lookup
-                dictionaryRegistryApps.Add(appName, new RegistryApplicationInfo(appExec,cmdLine));
+                dictionaryRegistryApps.Add(appCategory + "\\" + appName, new RegistryApplicationInfo(appExec,cmdLine));
 
                 // add a click event handler
                 regAppMenuItem.Click += new System.EventHandler(this.menuItemForARegApp_Click);
@@ -1985,13 +1991,14 @@ namespace SysMonClientApp
         private void menuItemForARegApp_Click(object sender, System.EventArgs args)
         {
             ToolStripMenuItem menuItem = (ToolStripMenuItem)sender;
-            // The tool is found by its visible text, so text must match the dictionary key
-            // exactly.
+            // The tool is found by its category's and its own visible text, so both must match
+            // the dictionary key exactly.
             string appName = menuItem.Text;
+            string appKey = menuItem.OwnerItem.Text + "\\" + appName;
             RegistryApplicationInfo appExec = null;
-            if (dictionaryRegistryApps.ContainsKey(appName))
+            if (dictionaryRegistryApps.ContainsKey(appKey))
             {
-                appExec = (RegistryApplicationInfo)dictionaryRegistryApps[appName];
+                appExec = (RegistryApplicationInfo)dictionaryRegistryApps[appKey];
             }
 
             if (appExec != null)
@@ -2081,7 +2088,10 @@ namespace SysMonClientApp
                 }
                 finally
                 {
-                    ((IDisposable)globalConfig).Dispose();
+                    if (globalConfig != null)
+                    {
+                        ((IDisposable)globalConfig).Dispose();
+                    }
                     obj = null;
                     globalConfig = null;
                 }
@@ -2216,7 +2226,10 @@ namespace SysMonClientApp
             }
             finally
             {
-                ((IDisposable)emailNotificationData).Dispose();
+                if (emailNotificationData != null)
+                {
+                    ((IDisposable)emailNotificationData).Dispose();
+                }
                 obj = null;
                 emailNotificationData = null;
             }
@@ -2248,7 +2261,10 @@ namespace SysMonClientApp
             }
             finally
             {
-                ((IDisposable)emailNotificationData).Dispose();
+                if (emailNotificationData != null)
+                {
+                    ((IDisposable)emailNotificationData).Dispose();
+                }
                 obj = null;
                 emailNotificationData = null;
             }
@@ -2904,7 +2920,9 @@ namespace SysMonClientApp
 
                 if (commandLineDiscover)
                 {
-                    requestDiscovery();
+                    this.delegateThatRequestsDiscovery.BeginInvoke(
+                        new AsyncCallback(callbackDoneRequestingDiscovery),
+                        this.delegateThatRequestsDiscovery);
                 }
             }
         }
@@ -4167,9 +4185,9 @@ namespace SysMonClientApp
 
                 foreach (ServiceController dependent in sc.DependentServices)
                 {
-                    // ServiceController accepts either a display name or a service name. The
-                    // service name is what gets stored.
-                    this.addServiceToStack(dependent.DisplayName, stack);
+                    // The service name, because isServiceDisabled looks the service up by it in
+                    // the registry.
+                    this.addServiceToStack(dependent.ServiceName, stack);
                 }
             }
         }
@@ -4200,7 +4218,7 @@ namespace SysMonClientApp
 
                 foreach (ServiceController dependent in sc.DependentServices)
                 {
-                    this.addServiceToQueue(dependent.DisplayName, queue);
+                    this.addServiceToQueue(dependent.ServiceName, queue);
                 }
             }
         }
@@ -4221,17 +4239,19 @@ namespace SysMonClientApp
         {
             try
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(
-                    FormClientApp.REGISTRY_KEY_SERVICES + @"\" + serviceName);
-                if (key != null)
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(
+                    FormClientApp.REGISTRY_KEY_SERVICES + @"\" + serviceName))
                 {
-                    int myServiceMode = (int)key.GetValue(
-                        FormClientApp.REGISTRY_VALUE_SERVICE_STARTUP_MODE);
-                    // A registry Start value of 4 marks a disabled service. A missing key or any
-                    // read failure counts as not disabled.
-                    if (myServiceMode == 4)
+                    if (key != null)
                     {
-                        return (true);
+                        int myServiceMode = (int)key.GetValue(
+                            FormClientApp.REGISTRY_VALUE_SERVICE_STARTUP_MODE);
+                        // A registry Start value of 4 marks a disabled service. A missing key or any
+                        // read failure counts as not disabled.
+                        if (myServiceMode == 4)
+                        {
+                            return (true);
+                        }
                     }
                 }
             }
@@ -4649,8 +4669,8 @@ namespace SysMonClientApp
 
         #region Kill Service
         /// <summary>
-        /// Reads ImagePath and removes the first and last characters. This assumes the path is
-        /// wrapped in quotes: a quoted "C:\x\svc.exe" becomes C:\x\svc.exe.
+        /// Reads the executable from ImagePath: the quoted part when it starts with a quote, else
+        /// everything up to and including ".exe", so arguments after it are dropped.
         /// </summary>
         private void killService(string serviceName)
         {
@@ -4665,7 +4685,14 @@ namespace SysMonClientApp
 
                     // uri should be something like this:
                     // "C:\Program Files\Intermec\My Intermec\Sm Bus Device Agent\SmBusMessenger.exe"
-                    uri = uri.Substring(1, uri.Length - 2);
+                    if (uri.StartsWith("\""))
+                    {
+                        uri = uri.Substring(1, uri.IndexOf('"', 1) - 1);
+                    }
+                    else if (uri.ToLower().IndexOf(".exe") >= 0)
+                    {
+                        uri = uri.Substring(0, uri.ToLower().IndexOf(".exe") + 4);
+                    }
 
                     FileInfo execFile = new FileInfo(@uri);
                     if (execFile != null)
@@ -4711,19 +4738,21 @@ namespace SysMonClientApp
 
         private void updateServiceStartupModeInRegistry(string serviceName, int mode)
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(
-                FormClientApp.REGISTRY_KEY_SERVICES + @"\" + serviceName, true);
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(
+                FormClientApp.REGISTRY_KEY_SERVICES + @"\" + serviceName, true))
             {
-                object obj = key.GetValue(REGISTRY_VALUE_SERVICE_STARTUP_MODE);
-                if (obj != null)
+                if (key != null)
                 {
-                    int actualMode = Convert.ToInt32(obj);
-                    // A service that is disabled is never changed, and an equal mode is not
-                    // rewritten.
-                    if (actualMode != mode && actualMode != (int)ServiceMode.Disabled)
+                    object obj = key.GetValue(REGISTRY_VALUE_SERVICE_STARTUP_MODE);
+                    if (obj != null)
                     {
-                        key.SetValue(REGISTRY_VALUE_SERVICE_STARTUP_MODE, mode);
+                        int actualMode = Convert.ToInt32(obj);
+                        // A service that is disabled is never changed, and an equal mode is not
+                        // rewritten.
+                        if (actualMode != mode && actualMode != (int)ServiceMode.Disabled)
+                        {
+                            key.SetValue(REGISTRY_VALUE_SERVICE_STARTUP_MODE, mode);
+                        }
                     }
                 }
             }

@@ -121,6 +121,44 @@ namespace SysMonClientApp.Tests
         }
 
         [Fact]
+        public void showSwitchAsksOnTheUiThreadWhileTheServicesAreDown()
+        {
+            TestSupport.install();
+            // as Main hands on /s
+            FormClientApp form = new FormClientApp();
+            typeof(FormClientApp).GetField("commandLineShow", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+            form.Show();
+            try
+            {
+                bool askedOnTheUiThread = false;
+                Timer watch = new Timer();
+                watch.Interval = 100;
+                watch.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms)
+                    {
+                        if (open.Text == "Restart SmartSystems Services?")
+                        {
+                            askedOnTheUiThread = !open.InvokeRequired;
+                            watch.Stop();
+                        }
+                    }
+                };
+                watch.Start();
+                TestSupport.answerMessageBox("No");
+                typeof(FormClientApp).GetField("myServer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, "server");
+                // as the pull delegate's BeginInvoke calls back, on a pool thread
+                MethodInfo pulled = typeof(FormClientApp).GetMethod("callbackDonePullingServerData", BindingFlags.Instance | BindingFlags.NonPublic);
+                System.Threading.ThreadPool.QueueUserWorkItem(delegate { pulled.Invoke(form, new object[] { null }); });
+                Assert.True(TestSupport.pumpUntil(() => askedOnTheUiThread));
+            }
+            finally
+            {
+                TestSupport.close(form);
+            }
+        }
+
+        [Fact]
         public void loadShowsDisconnectedWhenTheMainServiceIsStopped()
         {
             TestSupport.install();

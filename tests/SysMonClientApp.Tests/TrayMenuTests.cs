@@ -19,6 +19,18 @@ namespace SysMonClientApp.Tests
             return (new ServiceController(service).Status);
         }
 
+        /// <summary>
+        /// Reads through a key of its own, because under Mono closing a key drops every other
+        /// open key of the same path.
+        /// </summary>
+        private static int startMode(string service)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(TestSupport.SERVICES_KEY + service))
+            {
+                return ((int)key.GetValue("Start"));
+            }
+        }
+
         private static void runServicesItem(FormClientApp form, string item)
         {
             ToolStripMenuItem services = TestSupport.get<ToolStripMenuItem>(form, "servicesToolStripMenuItem");
@@ -91,20 +103,21 @@ namespace SysMonClientApp.Tests
             FormClientApp form = TestSupport.start();
             try
             {
-                RegistryKey main = Registry.LocalMachine.OpenSubKey(TestSupport.SERVICES_KEY + InstallerStandIn.MAIN_SERVICE, true);
-                RegistryKey dependent = Registry.LocalMachine.OpenSubKey(TestSupport.SERVICES_KEY + InstallerStandIn.DEPENDENT_SERVICE, true);
                 ToolStripMenuItem toggle = TestSupport.get<ToolStripMenuItem>(form, "toggleStartupToolStripMenuItem");
 
                 TestSupport.click(form, "toggleStartupToolStripMenuItem");
                 Assert.True(TestSupport.pumpUntil(() => toggle.Text == "Switch to Automatic Startup"));
-                Assert.Equal(3, (int)main.GetValue("Start"));
-                Assert.Equal(3, (int)dependent.GetValue("Start"));
+                Assert.Equal(3, startMode(InstallerStandIn.MAIN_SERVICE));
+                Assert.Equal(3, startMode(InstallerStandIn.DEPENDENT_SERVICE));
 
-                dependent.SetValue("Start", 4);
+                using (RegistryKey dependent = Registry.LocalMachine.OpenSubKey(TestSupport.SERVICES_KEY + InstallerStandIn.DEPENDENT_SERVICE, true))
+                {
+                    dependent.SetValue("Start", 4);
+                }
                 TestSupport.click(form, "toggleStartupToolStripMenuItem");
                 Assert.True(TestSupport.pumpUntil(() => toggle.Text == "Switch to Manual Startup"));
-                Assert.Equal(2, (int)main.GetValue("Start"));
-                Assert.Equal(4, (int)dependent.GetValue("Start"));
+                Assert.Equal(2, startMode(InstallerStandIn.MAIN_SERVICE));
+                Assert.Equal(4, startMode(InstallerStandIn.DEPENDENT_SERVICE));
             }
             finally
             {
@@ -160,6 +173,19 @@ namespace SysMonClientApp.Tests
                 item.PerformClick();
                 Assert.False(item.Checked);
                 Assert.Null(Registry.LocalMachine.OpenSubKey(TestSupport.SERVER_KEY).GetValue("EnableCiscoDiscovery"));
+            }
+            finally
+            {
+                TestSupport.close(form);
+            }
+
+            // the server's key is gone by the time Load reads it
+            form = new FormClientApp();
+            Registry.LocalMachine.DeleteSubKeyTree(TestSupport.SERVER_KEY);
+            form.Show();
+            try
+            {
+                Assert.False(TestSupport.get<ToolStripMenuItem>(form, "enableCiscoDiscoveryToolStripMenuItem").Available);
             }
             finally
             {
