@@ -1968,7 +1968,7 @@ namespace SysMonClientApp
             ToolStripMenuItem menuCategory = null;
             if (dictionaryCategoriesOfRegApps.ContainsKey(appCategory))
             {
-                menuCategory = (ToolStripMenuItem)dictionaryCategoriesOfRegApps[appCategory];
+                menuCategory = dictionaryCategoriesOfRegApps[appCategory];
             }
 
             if (menuCategory != null)
@@ -1998,7 +1998,7 @@ namespace SysMonClientApp
             RegistryApplicationInfo appExec = null;
             if (dictionaryRegistryApps.ContainsKey(appKey))
             {
-                appExec = (RegistryApplicationInfo)dictionaryRegistryApps[appKey];
+                appExec = dictionaryRegistryApps[appKey];
             }
 
             if (appExec != null)
@@ -2365,7 +2365,7 @@ namespace SysMonClientApp
 
             if (dictionaryCategoriesOfRegApps.ContainsKey(menuCategory))
             {
-                catMenuItem = (ToolStripMenuItem)dictionaryCategoriesOfRegApps[menuCategory];
+                catMenuItem = dictionaryCategoriesOfRegApps[menuCategory];
             }
 
             if (catMenuItem == null)
@@ -2471,13 +2471,9 @@ namespace SysMonClientApp
                 globalConfig = (IGlobalConfiguration)obj;
 
                 // obtain and parse the polling frequency value
-                if ((object)globalConfig.PollingFrequency != null)
-                {
-                    int polling = (int)globalConfig.PollingFrequency;
-                    // The server stores seconds and the dialog shows whole minutes. Integer
-                    // division drops the rest: 300 gives 5, 90 gives 1, 59 gives 0.
-                    pollingFrequency = polling / 60; // In minutes; the server stores the polling frequency in seconds
-                }
+                // The server stores seconds and the dialog shows whole minutes. Integer
+                // division drops the rest: 300 gives 5, 90 gives 1, 59 gives 0.
+                pollingFrequency = globalConfig.PollingFrequency / 60; // In minutes; the server stores the polling frequency in seconds
 
                 globalConfig2 = (IGlobalConfiguration2)obj;
                 discoverAndUpdate = globalConfig2.Discover; 
@@ -2580,12 +2576,7 @@ namespace SysMonClientApp
                 }
 
                 // check for last archive date
-                object lastArchiveObj = notificationLog.LastArchiveDate;
-                // A null date leaves the default of 1900-01-01 in place.
-                if (lastArchiveObj != null)
-                {
-                    emailLogLastArchivedOn = (DateTime)notificationLog.LastArchiveDate;
-                }
+                emailLogLastArchivedOn = notificationLog.LastArchiveDate;
 
                 this.BeginInvoke(delegateThatUpdatesEmailArchivingConfigGui);
             }
@@ -2678,11 +2669,7 @@ namespace SysMonClientApp
                 }
 
                 // check for last archive date
-                object lastArchiveObj = monitorLog.LastArchiveDate;
-                if (lastArchiveObj != null)
-                {
-                    eventsLogLastArchivedOn = (DateTime)monitorLog.LastArchiveDate;
-                }
+                eventsLogLastArchivedOn = monitorLog.LastArchiveDate;
                 this.BeginInvoke(delegateThatUpdatesEventsArchivingConfigGui);
             }
             catch (System.Exception)
@@ -2858,7 +2845,6 @@ namespace SysMonClientApp
                 notificationLog = (INotificationLog)obj;
 
                 emailLogFromServer = notificationLog.NotificationEntries;
-                // Unlike the archiving pull, this assigns the date without a null check.
                 emailLogLastArchivedOn = notificationLog.LastArchiveDate;
                 this.BeginInvoke(this.delegateThatHandlesNotificationsLogEntriesChange,
                     new object[] { emailLogFromServer });
@@ -3103,12 +3089,8 @@ namespace SysMonClientApp
                 obj = ComHelpers.CreateRemoteInstance(type.GUID, myServer);
                 notificationLog = (INotificationLog)obj;
 
-                object lastArchiveObj = notificationLog.LastArchiveDate;
-                if (lastArchiveObj != null)
-                {
-                    emailLogLastArchivedOn = (DateTime)notificationLog.LastArchiveDate;
-                    getFormServerConfig().EmailLastArchivedOn = emailLogLastArchivedOn;
-                }
+                emailLogLastArchivedOn = notificationLog.LastArchiveDate;
+                getFormServerConfig().EmailLastArchivedOn = emailLogLastArchivedOn;
             }
             catch (System.Exception)
             {
@@ -3134,12 +3116,8 @@ namespace SysMonClientApp
                 obj = ComHelpers.CreateRemoteInstance(type.GUID, myServer);
                 monitorLog = (IMonitorLog)obj;
 
-                object lastArchiveObj = monitorLog.LastArchiveDate;
-                if (lastArchiveObj != null)
-                {
-                    eventsLogLastArchivedOn = (DateTime)monitorLog.LastArchiveDate;
-                    getFormServerConfig().EventsLastArchivedOn = eventsLogLastArchivedOn;
-                }
+                eventsLogLastArchivedOn = monitorLog.LastArchiveDate;
+                getFormServerConfig().EventsLastArchivedOn = eventsLogLastArchivedOn;
             }
             catch (System.Exception)
             {
@@ -3408,10 +3386,9 @@ namespace SysMonClientApp
 
         private void updatePollingSeconds(int newNumPollingSeconds)
         {
-            int newFreq=newNumPollingSeconds;
             // Server pushes arrive in seconds. They are converted with the same truncation as in
             // pullPollingFrequencyFromServer, so 150 seconds shows as 2 minutes.
-            pollingFrequency = newFreq / 60; //Polling from IQueue is in seconds - Polling in GUI is in minutes
+            pollingFrequency = newNumPollingSeconds / 60; //Polling from IQueue is in seconds - Polling in GUI is in minutes
             updatePollingFrequencyDisplay();
         }
 
@@ -4694,7 +4671,7 @@ namespace SysMonClientApp
                         uri = uri.Substring(0, uri.ToLower().IndexOf(".exe") + 4);
                     }
 
-                    FileInfo execFile = new FileInfo(@uri);
+                    FileInfo execFile = new FileInfo(uri);
                     if (execFile != null)
                     {
                         String execFileName = execFile.Name;
