@@ -3424,25 +3424,24 @@ namespace SysMonClientApp
 
         private void updateEmailLogArchivingSettings(int archiveMode, int archiveDay, int archiveSize, DateTime archiveTime)
         {
-            // Numeric modes from server pushes: 0 daily, 1 weekly, 2 monthly, 3 by maximum size, 4
-            // never. Any other value leaves the previous basis in place.
-            if (archiveMode == 4)
+            // Any other mode from a server push leaves the previous basis in place.
+            if (archiveMode == (int)NotificationArchiveMode.Never)
             {
                 emailLogArchiveBasis = FormServerConfig.LogArchiveBasis.Never;
             }
-            else if (archiveMode == 3)
+            else if (archiveMode == (int)NotificationArchiveMode.MaxLogSize)
             {
                 emailLogArchiveBasis = FormServerConfig.LogArchiveBasis.MaxLogSize;
             }
-            else if (archiveMode == 1)
+            else if (archiveMode == (int)NotificationArchiveMode.Weekly)
             {
                 emailLogArchiveBasis = FormServerConfig.LogArchiveBasis.Weekly;
             }
-            else if (archiveMode == 0)
+            else if (archiveMode == (int)NotificationArchiveMode.Daily)
             {
                 emailLogArchiveBasis = FormServerConfig.LogArchiveBasis.Daily;
             }
-            else if (archiveMode == 2)
+            else if (archiveMode == (int)NotificationArchiveMode.Monthly)
             {
                 emailLogArchiveBasis = FormServerConfig.LogArchiveBasis.Monthly;
             }
@@ -3474,25 +3473,24 @@ namespace SysMonClientApp
         private void updateEventsArchivingSettings(int archiveMode, int archiveDay, int archiveSize, DateTime archiveTime)
         {
 
-            // Same mapping as the notification log: 0 daily, 1 weekly, 2 monthly, 3 by size, 4
-            // never.
-            if (archiveMode == 4)
+            // Same mapping as the notification log.
+            if (archiveMode == (int)MonitorArchiveMode.Never)
             {
                 eventsLogArchiveBasis = FormServerConfig.LogArchiveBasis.Never;
             }
-            else if (archiveMode == 3)
+            else if (archiveMode == (int)MonitorArchiveMode.MaxLogSize)
             {
                 eventsLogArchiveBasis = FormServerConfig.LogArchiveBasis.MaxLogSize;
             }
-            else if (archiveMode == 1)
+            else if (archiveMode == (int)MonitorArchiveMode.Weekly)
             {
                 eventsLogArchiveBasis = FormServerConfig.LogArchiveBasis.Weekly;
             }
-            else if (archiveMode == 0)
+            else if (archiveMode == (int)MonitorArchiveMode.Daily)
             {
                 eventsLogArchiveBasis = FormServerConfig.LogArchiveBasis.Daily;
             }
-            else if (archiveMode == 2)
+            else if (archiveMode == (int)MonitorArchiveMode.Monthly)
             {
                 eventsLogArchiveBasis = FormServerConfig.LogArchiveBasis.Monthly;
             }
@@ -4223,9 +4221,8 @@ namespace SysMonClientApp
                     {
                         int myServiceMode = (int)key.GetValue(
                             FormClientApp.REGISTRY_VALUE_SERVICE_STARTUP_MODE);
-                        // A registry Start value of 4 marks a disabled service. A missing key or any
-                        // read failure counts as not disabled.
-                        if (myServiceMode == 4)
+                        // A missing key or any read failure counts as not disabled.
+                        if (myServiceMode == (int)ServiceMode.Disabled)
                         {
                             return (true);
                         }
@@ -4652,7 +4649,7 @@ namespace SysMonClientApp
         private void killService(string serviceName)
         {
             RegistryKey key = Registry.LocalMachine.OpenSubKey(
-                @"SYSTEM\CurrentControlSet\Services\" + serviceName);
+                REGISTRY_KEY_SERVICES + @"\" + serviceName);
             if (key != null)
             {
                 object obj = key.GetValue("ImagePath");
