@@ -3961,7 +3961,7 @@ namespace SysMonClientApp
             // object on the server
             object objectNetDevice = null;
             INetworkDevice3 iNetDevice = null;
-            int type = -1;
+            int state = -1;
 
             try
             {
@@ -3969,7 +3969,7 @@ namespace SysMonClientApp
                     "IntermecNetworkInfoServer.NetworkDevice", myServer, true);
                 objectNetDevice = ComHelpers.CreateRemoteInstance(t.GUID, myServer);
                 iNetDevice = (INetworkDevice3)objectNetDevice;
-                type = (int)iNetDevice.GetState(device);
+                state = (int)iNetDevice.GetState(device);
             }
             catch (System.Exception)
             {
@@ -3980,7 +3980,7 @@ namespace SysMonClientApp
                 iNetDevice = null;
             }
 
-            return type;
+            return state;
         }
         #endregion
 
@@ -4266,17 +4266,17 @@ namespace SysMonClientApp
                 ServiceController service = null;
                 while (queueService.Count > 0)
                 {
-                    string servicePath = queueService.Dequeue();
+                    string serviceName = queueService.Dequeue();
 
                     // Create the object
                     service = new ServiceController();
                     // Set the name of the service
                     try
                     {
-                        service.ServiceName = servicePath;
+                        service.ServiceName = serviceName;
                         // Only stopped services that are not disabled are started. All starts are
                         // issued before any waiting, so independent services come up in parallel.
-                        if (service.Status == ServiceControllerStatus.Stopped && !this.isServiceDisabled(servicePath))
+                        if (service.Status == ServiceControllerStatus.Stopped && !this.isServiceDisabled(serviceName))
                         {
                             scStarted.Add(service);
                             service.Start();
@@ -4554,7 +4554,7 @@ namespace SysMonClientApp
         }
         #endregion
 
-        #region Enable/Disable Cisco io
+        #region Enable/Disable Cisco Discovery
         private void enableCiscoDiscoveryToolStripMenuItem_Click(object sender, EventArgs args)
         {
             // See if the feature is supported in the registry
